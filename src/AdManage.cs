@@ -23,7 +23,7 @@ public class AdManage : MonoBehaviour
 
     public bool noAds()
     {
-        return PlayerPrefs.GetInt("ADSREMOVED") == 1;
+        return PlayerPrefs.GetInt("ADSREMOVED") == 1 || PlayerPrefs.GetInt("noads") == 1;
     }
     // Use this for initialization
     void Awake()
@@ -45,6 +45,7 @@ public class AdManage : MonoBehaviour
     {
         // fyberplugin frame rewardvideo callback
         Heyzap.HZIncentivizedAd.SetDisplayListener (RewardAdStateCallBack);
+        Heyzap.HZInterstitialAd.SetDisplayListener (InterstitialListener);
 
 
         InvokeRepeating("FetchAd", waitTime, rateTime);

@@ -85,6 +85,7 @@ public class GameManager : MonoBehaviour
         startpos = Tube.transform.position;
         center = new Vector3(Tube.GetComponent<MeshCollider>().bounds.center.x, Tube.GetComponent<MeshCollider>().bounds.center.y, Ball.transform.position.z);
         helixCount = 1;
+        AdManage.SetAdsFinishedListener(canShowOverBoard);
         AdManage.instance.ShowAdBanner();
     }
     void Update()

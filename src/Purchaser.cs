@@ -18,6 +18,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
     public string price3;
 
     void Start(){
+        InitializePurchasing();
     }
 
 	public void InitializePurchasing() 
@@ -50,6 +51,9 @@ public class Purchaser : MonoBehaviour, IStoreListener
         price1 = m_StoreController.products.WithID("com.welridex.helixroll.buy300").metadata.localizedPriceString;
         price2 = m_StoreController.products.WithID("com.welridex.helixroll.buy700").metadata.localizedPriceString;
         price3 = m_StoreController.products.WithID("com.welridex.helixroll.buy1600").metadata.localizedPriceString;
+        GameManager.game.price1Text.text = price1;
+        GameManager.game.price2Text.text = price2;
+        GameManager.game.price3Text.text = price3;
 
     }
 
@@ -142,6 +146,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
         m_StoreController = controller;
         // Store specific subsystem, for accessing device-specific store features.
         m_StoreExtensionProvider = extensions;
+        GetLocalPrices();
     }
 
 
