@@ -37,10 +37,16 @@ public class GameTests
     static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
     string Log { get { return log.ToString(); } }
 
+    // Lets the game run, a tenth of a second at a time, until it is done, for at most a minute.
+    void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 600 && !done(); i++) Play("wait 0.1");
+        Assert.True(done());
+    }
+
     void RunUntilDeath()
     {
-        for (int i = 0; i < 600 && Game.Ball; i++) Play("wait 0.1");
-        Assert.False(Game.Ball);
+        RunUntil(() => !Game.Ball);
     }
 
     // Starts a round, lets the ball die and waits for the over board.
@@ -99,10 +105,10 @@ public class GameTests
     {
         Launch();
         Play("click start");
-        while (Game.score < 8) Play("wait 0.1");
+        RunUntil(() => Game.score == 8);
         Assert.Equal("8", Text("scoreText"));
         Assert.Equal(36f, Game.timeSpawn);
-        while (Game.score < 9) Play("wait 0.1");
+        RunUntil(() => Game.score == 9);
         Assert.Equal(37f, Game.timeSpawn);
         Game.score = 99;
         Play("wait 1.2");
@@ -135,7 +141,7 @@ public class GameTests
     {
         Launch();
         Play("click start");
-        while (!Log.Contains("sound: coin") && Game.Ball) Play("wait 0.1");
+        RunUntil(() => Log.Contains("sound: coin"));
         Assert.Equal(1, GameManager.coin);
         Assert.Equal(1, PlayerPrefs.GetInt("coin"));
         Assert.False(GameObject.Find("icoin"));
@@ -352,10 +358,10 @@ public class GameTests
         Assert.All(Game.Helixes.transform.Cast<Transform>(), h => Assert.Contains(h.name, new[] { "helix5(Clone)", "helix6(Clone)", "helix7(Clone)", "helix8(Clone)", "helix9(Clone)" }));
         Play("wait 3");
         Assert.Equal(1.5f, GameManager.helixRotateSpeed);
-        while (!GameObject.Find("finishLine(Clone)")) Play("wait 0.1");
+        RunUntil(() => GameObject.Find("finishLine(Clone)"));
         // Level 1 counts 25 recycled helixes: the 25th brings the finish line instead of a helix.
         Assert.Equal(5 + 24, Game.score + Game.Helixes.transform.childCount - 1);
-        while (!Game.win) Play("wait 0.1");
+        RunUntil(() => Game.win);
         Assert.Contains("sound: finish", Log);
         Assert.Equal(new[] { 1, 2 }, PlayerPrefsX.GetIntArray("levels"));
         Play("wait 1.6");
