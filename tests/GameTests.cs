@@ -158,9 +158,12 @@ public class GameTests
     [Fact]
     public void GameOverShowsTheBoardKeepsTheBestAndEveryThirdShowsAnInterstitialFirst()
     {
+        // README's round: helixes pass and score, a coin is picked up, a swipe into an obstacle.
         Launch();
-        Play("click start");
-        RunUntilDeath();
+        Play("click start", "wait 15.5");
+        Assert.Equal(1, GameManager.coin);
+        Play("drag 5 0.5");
+        Assert.False(Game.Ball);
         Assert.Contains("sound: dead", Log);
         Assert.True(GameObject.Find("deadPart(Clone)"));
         Assert.NotEqual(-10f, Game.camTransform.localPosition.z);
