@@ -57,6 +57,15 @@ public class GameTests
         Play("wait 2");
     }
 
+    // The ads are fetched again, yet the game-over ad shows none.
+    void AssertInterstitialsStayHidden()
+    {
+        log.GetStringBuilder().Clear();
+        Play("wait 1.1");
+        AdManage.instance.ShowNoRewardAd(false);
+        Assert.DoesNotContain("shows", Log);
+    }
+
     [Fact]
     public void LaunchShowsTheStartScreenWithSavedCoinsABallAndTheBanner()
     {
@@ -390,10 +399,7 @@ public class GameTests
         Play("click buy700");
         Assert.Equal("700", Text("coinText"));
         Assert.Equal(700, PlayerPrefs.GetInt("coin"));
-        log.GetStringBuilder().Clear();
-        Play("wait 1.1");
-        AdManage.instance.ShowNoRewardAd(false);
-        Assert.DoesNotContain("shows", Log);
+        AssertInterstitialsStayHidden();
     }
 
     [Fact]
@@ -408,10 +414,7 @@ public class GameTests
         Assert.False(Shown("noads"));
         Assert.Contains("Heyzap: banner hidden", Log);
         Assert.Equal(1, PlayerPrefs.GetInt("ADSREMOVED"));
-        log.GetStringBuilder().Clear();
-        Play("wait 1.1");
-        AdManage.instance.ShowNoRewardAd(false);
-        Assert.DoesNotContain("shows", Log);
+        AssertInterstitialsStayHidden();
     }
 
     [Fact]
