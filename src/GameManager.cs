@@ -318,6 +318,7 @@ public class GameManager : MonoBehaviour
         helixNumb = 5;
         helixCount = 1;
         nextHelix = 0;
+        helixDis = 35f;
         win = false;
         isReborn = false;
         startUI.SetActive(false);
@@ -764,6 +765,9 @@ public class GameManager : MonoBehaviour
             Destroy(child.gameObject);
         }
         pos = 0;
+        helixCount = 1;
+        nextHelix = 0;
+        helixDis = 35f;
         SpawnHelixes();
 
         StartCoroutine(StartLevel());

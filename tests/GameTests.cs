@@ -107,6 +107,15 @@ public class GameTests
         Assert.True(GameObject.Find("icoin"));
         Assert.Equal(0.3f, GameManager.helixRotateSpeed, 3);
         Assert.Equal(33f, Game.helixDis);
+
+        // The next run and a level start again from the first recycle distance.
+        RunUntilDeath();
+        Play("wait 2", "click replay", "click start");
+        Assert.Equal(35f, Game.helixDis);
+        RunUntil(() => Game.helixDis == 33f);
+        RunUntilDeath();
+        Play("wait 2", "click replay", "click levels", "click 1");
+        Assert.Equal(35f, Game.helixDis);
     }
 
     [Fact]
