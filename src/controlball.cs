@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,7 +11,7 @@ public class controlball : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		wide = (float)Convert.ToDecimal(Screen.width);
+		wide = Screen.width;
 		Debug.Log(wide);
 		
 		// Narrower screens get a higher starting speed, clamped to 1..4; a 1221 px width gives
