@@ -645,8 +645,7 @@ public class GameManager : MonoBehaviour
             SetCoinUI();
             if (PlayerPrefs.HasKey("balls"))
             {
-                List<int> balls = new List<int>();
-                balls = PlayerPrefsX.GetIntArray("balls").ToList();
+                List<int> balls = PlayerPrefsX.GetIntArray("balls").ToList();
                 balls.Add(i);
                 PlayerPrefsX.SetIntArray("balls", balls.ToArray());
             }
@@ -818,8 +817,7 @@ public class GameManager : MonoBehaviour
 
             if (PlayerPrefs.HasKey("levels"))
             {
-                List<int> levels = new List<int>();
-                levels = PlayerPrefsX.GetIntArray("levels").ToList();
+                List<int> levels = PlayerPrefsX.GetIntArray("levels").ToList();
                 levels.Add(i);
                 PlayerPrefsX.SetIntArray("levels", levels.ToArray());
             }
@@ -858,8 +856,7 @@ public class GameManager : MonoBehaviour
     {
         if (PlayerPrefs.HasKey("levels"))
         {
-            List<int> levels = new List<int>();
-            levels = PlayerPrefsX.GetIntArray("levels").ToList();
+            List<int> levels = PlayerPrefsX.GetIntArray("levels").ToList();
             // Completing a level unlocks the next one. The level list later checks with Contains
             // and Max, so a value stored twice does no harm there.
             levels.Add(level + 1);
