@@ -48,9 +48,9 @@ public class Purchaser : MonoBehaviour, IStoreListener
 
     public void GetLocalPrices(){
 
-        price1 = m_StoreController.products.WithID("com.welridex.helixroll.buy300").metadata.localizedPriceString;
-        price2 = m_StoreController.products.WithID("com.welridex.helixroll.buy700").metadata.localizedPriceString;
-        price3 = m_StoreController.products.WithID("com.welridex.helixroll.buy1600").metadata.localizedPriceString;
+        price1 = m_StoreController.products.WithID(BUY300COINS).metadata.localizedPriceString;
+        price2 = m_StoreController.products.WithID(BUY700COINS).metadata.localizedPriceString;
+        price3 = m_StoreController.products.WithID(BUY1600COINS).metadata.localizedPriceString;
         GameManager.game.price1Text.text = price1;
         GameManager.game.price2Text.text = price2;
         GameManager.game.price3Text.text = price3;
